@@ -1,0 +1,14 @@
+namespace EvnoVia
+{
+    /// <summary>
+    /// Stages of the emotional check-in, in order.
+    /// </summary>
+    public enum EmotionalCheckInPhase
+    {
+        NotStarted,
+        Welcome,
+        ChooseWords,
+        OkaynessSlider,
+        Summary
+    }
+}

@@ -1,0 +1,10 @@
+namespace EvnoVia
+{
+    /// <summary>
+    /// Notified when a state is exited.
+    /// </summary>
+    public interface IStateMachineListener
+    {
+        void OnStateExit();
+    }
+}

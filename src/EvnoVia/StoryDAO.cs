@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Newtonsoft.Json;
+using System;
+
+namespace EvnoVia
+{
+    public class StoryDAO
+    {
+        public Dictionary<string, StoryDetails> Stories
+        {
+            get;
+            private set;
+        }
+
+        public StoryDAO()
+        {
+            // The lookup ignores case only until Parse, which replaces it with a dictionary that
+            // compares keys as is.
+            this.Stories = new Dictionary<string, StoryDetails>(StringComparer.InvariantCultureIgnoreCase);
+        }
+
+        public void Parse(string storiesFilePath)
+        {
+            TextAsset jsonFile = Resources.Load<TextAsset>(storiesFilePath);
+            // The deserialized dictionary uses the default comparer, so story names must then
+            // match their case exactly.
+            Stories = JsonConvert.DeserializeObject<Dictionary<string, StoryDetails>>(jsonFile.text);
+        }
+
+        public class StoryDetails
+        {
+            public string name;
+            public string age;
+            public string superpower;
+            public string person;
+            public string item;
+            public string hook;
+            /// <summary>
+            /// Chapters missing from the JSON keep an empty dictionary, not null.
+            /// </summary>
+            public Dictionary<StoryChapter, bool> chapterWarnings = new Dictionary<StoryChapter, bool>();
+        }
+    }
+}

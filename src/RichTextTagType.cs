@@ -1,0 +1,9 @@
+/// <summary>
+/// Kind of rich text tag.
+/// </summary>
+public enum RichTextTagType
+{
+    Opening,
+    SelfClosing,
+    Closing
+}
