@@ -1,3 +1,4 @@
+using EvnoVia;
 using UnityEngine;
 
 public class ConfirmationPopup : MonoBehaviour

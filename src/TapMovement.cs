@@ -1,3 +1,4 @@
+using EvnoVia;
 using UnityEngine;
 using UnityEngine.AI;
 

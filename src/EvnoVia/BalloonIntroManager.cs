@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using KinematicCharacterController.Examples;
 
 namespace EvnoVia
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using UnityStandardAssets.Characters.ThirdPerson;
 
 namespace EvnoVia {
     /// <summary>

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets.Characters.ThirdPerson;
-using UnityStandardAssets.Cameras;
 
 namespace EvnoVia {
     /// <summary>

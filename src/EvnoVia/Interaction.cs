@@ -10,7 +10,7 @@ namespace EvnoVia
         /// <summary>
         /// No interaction is valid while the player has no movement mode.
         /// </summary>
-        public virtual bool Valid => (PlayerMovementController.movementMode != PlayerMode.None);
+        public virtual bool Valid => (PlayerMovementController.movementMode != PlayerMovementController.MovementMode.Locked);
 
         //=================================================================
         protected void Awake()

@@ -5,7 +5,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Analytics;
-using UnityEngine.Assertions;
 
 namespace EvnoVia
 {

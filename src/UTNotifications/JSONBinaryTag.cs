@@ -1,6 +1,5 @@
 using System;
 
-using UTNotifications.MiniJSON;
 
 namespace UTNotifications {
     /// <summary>

@@ -49,7 +49,7 @@ namespace EvnoVia.Cave
             else
             {
                 BookshelfState = BookshelfState.Closed;
-                Hide(setActive: false);
+                Hide(disableWhenComplete: false);
             }
 
             Messenger.Invoke("OnUiButtonClicked");

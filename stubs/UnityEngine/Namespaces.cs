@@ -1,0 +1,1 @@
+namespace UnityEngine { } namespace UnityEngine.UI { } namespace UnityEngine.EventSystems { } namespace UnityEngine.SceneManagement { } namespace UnityEngine.Analytics { } namespace UnityEngine.AI { } namespace UnityEngine.Events { }
