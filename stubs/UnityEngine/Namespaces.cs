@@ -1,1 +1,0 @@
-namespace UnityEngine { } namespace UnityEngine.UI { } namespace UnityEngine.EventSystems { } namespace UnityEngine.SceneManagement { } namespace UnityEngine.Analytics { } namespace UnityEngine.AI { } namespace UnityEngine.Events { }
