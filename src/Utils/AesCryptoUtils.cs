@@ -14,8 +14,8 @@ namespace Utils
     /// </summary>
     public static class AesCryptoUtils
     {
-        private static string m_aesKey = "AES_KEY_BASE64_PLACEHOLDER";
-        private static string m_aesIV = "AES_IV_BASE64_PLACEHOLDER";
+        private static string m_aesKey = "xAm+bnI2MXfNZM4b6xjuHUqP/nKK7rEnTMeaEqHlXuw=";
+        private static string m_aesIV = "dqlvB3pdaouCYKKMyuhkBg==";
 
         /// <summary>
         /// Key and IV are fixed Base64 strings, so equal plaintexts always produce equal
