@@ -48,8 +48,8 @@ namespace EvnoVia
 
 		public void UpdateUI()
 		{
-			// The undiscovered icon is used only when the pin is discovered and that icon is set.
-			_IconImage.sprite = IsDiscovered && _UndiscoveredIcon != null ? _UndiscoveredIcon : _Icon;
+			// The undiscovered icon is used only when the pin is undiscovered and that icon is set.
+			_IconImage.sprite = !IsDiscovered && _UndiscoveredIcon != null ? _UndiscoveredIcon : _Icon;
 			_LabelText.text = IsDiscovered ? Name : "";
 			// Throws if LocationWP is unset.
 			GetComponent<RectTransform>().anchoredPosition = MapPanel.ConvertWorldToMapPosition(LocationWP.position);

@@ -43,11 +43,18 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
+        /// <summary>Types whose required components are being added, so that two types requiring each other end.</summary>
+        static readonly HashSet<Type> s_Adding = new HashSet<Type>();
+
         public Component AddComponent(Type type)
         {
-            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in r.m_Types)
-                    if (GetComponent(t) == null) AddComponent(t);
+            if (s_Adding.Add(type))
+            {
+                foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                    foreach (Type t in r.m_Types)
+                        if (GetComponent(t) == null && !s_Adding.Contains(t)) AddComponent(t);
+                s_Adding.Remove(type);
+            }
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 if (!type.IsInstanceOfType(m_Transform)) Engine.ReplaceTransform(this, (Transform)Activator.CreateInstance(type, true));
