@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace EvnoVia.Tests
+{
+    /// <summary>
+    /// Each test starts from a clean engine stand-in, notification service and save folder.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "evnovia-tests-" + Guid.NewGuid().ToString("N"));
+
+        protected GameTest()
+        {
+            Environment.SetEnvironmentVariable("EVNOVIA_PERSISTENT_DATA_PATH", DataPath);
+            EngineHost.Reset();
+            UTNotifications.Manager.Reset();
+        }
+
+        public void Dispose()
+        {
+            EngineHost.Reset();
+            Directory.Delete(DataPath, true);
+        }
+    }
+}
