@@ -21,7 +21,10 @@ namespace EvnoVia.Tests
         public void Dispose()
         {
             EngineHost.Reset();
-            Directory.Delete(DataPath, true);
+            if (Directory.Exists(DataPath))
+            {
+                Directory.Delete(DataPath, true);
+            }
         }
     }
 }
