@@ -74,7 +74,7 @@ namespace EvnoVia {
 					// The element is deactivated only when the shrink finishes, via the callback,
 					// so the 0.25 s animation stays visible.
 					iTween.ScaleTo(m_interactiveElement, iTween.Hash("time", 0.25f, "scale", Vector3.zero, "easetype", iTween.EaseType.linear,
-																	 "oncomplete", "OnInteractiveElementDisappearedCb"));
+																	 "oncomplete", "OnInteractiveElementDisappearedCb", "oncompletetarget", gameObject));
 				}
 			}
 		}

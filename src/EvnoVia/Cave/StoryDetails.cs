@@ -63,7 +63,7 @@ namespace EvnoVia.Cave
             _Picture.sprite = story.Picture;
 
             var AudioSource = GetComponent<AudioSource>();
-            var Players = _PlayersParent.GetComponentsInChildren<StoryAudioPlayer>();
+            var Players = _PlayersParent.GetComponentsInChildren<StoryAudioPlayer>(true);
             foreach (var Player in Players)
             {
                 Player.Init(story, AudioSource);
