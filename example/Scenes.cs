@@ -127,7 +127,7 @@ public static class Scenes
         map._MissionPinPrefab = Resources.Load<MapPin>("prefabs/MapPin");
         map._PinNameText = Ui<Text>(map, "PinName");
         map._PinDescriptionText = Ui<Text>(map, "PinDescription");
-        map._BackButton = Ui<Button>(map, "BackButton");
+        map._CloseButton = Ui<Button>(map, "CloseButton");
         Pin(Ui<MapPin>(map._Map, "Cave"), "The cave of stories.", game._caveOutWP);
         Pin(Ui<MapPin>(map._Map, "Guide's Hut"), "Where the guide lives.", waypoints._homeWP);
         Pin(Ui<MapPin>(map._Map, "Rockpool"), "The breathing pool.", game._poolOutWP);

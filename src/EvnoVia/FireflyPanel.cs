@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace EvnoVia
 {
@@ -7,29 +6,8 @@ namespace EvnoVia
     /// The candle's panel of FireflyButtons, which recall the fireflies already met. It shows
     /// itself when its object is activated.
     /// </summary>
-    public class FireflyPanel : AnimatedPanel
+    public class FireflyPanel : ClosablePanel
     {
-        [SerializeField]
-        public Button _CloseButton;
-
-        public void Close()
-        {
-            Hide();
-            Messenger.Invoke("OnUiButtonClicked");
-        }
-
-        protected override bool HandleBackButton()
-        {
-            Close();
-            return true;
-        }
-
-        protected new void Awake()
-        {
-            base.Awake();
-            _CloseButton.onClick.AddListener(Close);
-        }
-
         private void OnEnable()
         {
             Show();

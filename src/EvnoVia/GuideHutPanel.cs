@@ -6,13 +6,10 @@ namespace EvnoVia
     /// <summary>
     /// Offered at the guide's hut: enter the tree house or stay outside.
     /// </summary>
-    public class GuideHutPanel : AnimatedPanel
+    public class GuideHutPanel : ClosablePanel
     {
         [SerializeField]
         public Button _EnterButton;
-
-        [SerializeField]
-        public Button _CloseButton;
 
         public void Open()
         {
@@ -29,24 +26,16 @@ namespace EvnoVia
         /// <summary>
         /// The hut's interaction locked the player's controls; staying outside gives them back.
         /// </summary>
-        public void Close()
+        public override void Close()
         {
-            Hide();
+            base.Close();
             Singleton<CharacterLookup>.Instance.Player.SetControlsEnabled(true);
-            Messenger.Invoke("OnUiButtonClicked");
-        }
-
-        protected override bool HandleBackButton()
-        {
-            Close();
-            return true;
         }
 
         protected new void Awake()
         {
             base.Awake();
             _EnterButton.onClick.AddListener(Enter);
-            _CloseButton.onClick.AddListener(Close);
         }
     }
 }

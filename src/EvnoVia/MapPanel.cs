@@ -7,7 +7,7 @@ namespace EvnoVia
     /// Island map with a pin per place and per open mission objective. It shows itself when its
     /// object is activated.
     /// </summary>
-    public class MapPanel : AnimatedPanel
+    public class MapPanel : ClosablePanel
     {
         [SerializeField]
         public RectTransform _Map;
@@ -26,9 +26,6 @@ namespace EvnoVia
 
         [SerializeField]
         public Text _PinDescriptionText;
-
-        [SerializeField]
-        public Button _BackButton;
 
         public static PlayerSessionDAO.MapDAO DAO
         {
@@ -51,24 +48,6 @@ namespace EvnoVia
         {
             _PinNameText.text = pin.Name;
             _PinDescriptionText.text = pin.Description;
-        }
-
-        public void Back()
-        {
-            Hide();
-            Messenger.Invoke("OnUiButtonClicked");
-        }
-
-        protected override bool HandleBackButton()
-        {
-            Back();
-            return true;
-        }
-
-        protected new void Awake()
-        {
-            base.Awake();
-            _BackButton.onClick.AddListener(Back);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace EvnoVia
     /// <summary>
     /// The notebook of caught message bottles: a list page and a page per bottle.
     /// </summary>
-    public class NotebookPanel : AnimatedPanel
+    public class NotebookPanel : ClosablePanel
     {
         [SerializeField]
         public BottleListPage _ListPage;
@@ -20,12 +20,6 @@ namespace EvnoVia
         /// </summary>
         [SerializeField]
         public Button _BackButton;
-
-        /// <summary>
-        /// May be the content page's close button too, which a page with back hides.
-        /// </summary>
-        [SerializeField]
-        public Button _CloseButton;
 
         private bool m_canGoBack;
 
@@ -58,12 +52,6 @@ namespace EvnoVia
             Messenger.Invoke("OnUiButtonClicked");
         }
 
-        public void Close()
-        {
-            Hide();
-            Messenger.Invoke("OnUiButtonClicked");
-        }
-
         /// <summary>
         /// The back key leaves a page for the list when it can, else closes the notebook.
         /// </summary>
@@ -84,7 +72,6 @@ namespace EvnoVia
         {
             base.Awake();
             _BackButton.onClick.AddListener(Back);
-            _CloseButton.onClick.AddListener(Close);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace EvnoVia
     /// <summary>
     /// Lists the active quests; the chosen one can be completed or aborted.
     /// </summary>
-    public class QuestLogPanel : AnimatedPanel
+    public class QuestLogPanel : ClosablePanel
     {
         /// <summary>
         /// A button with a Text child for the quest's text and notes.
@@ -23,9 +23,6 @@ namespace EvnoVia
         [SerializeField]
         public Button _AbortButton;
 
-        [SerializeField]
-        public Button _CloseButton;
-
         private PlayerSessionDAO.ActiveQuestDAO m_selectedQuest;
 
         public void Open()
@@ -35,24 +32,11 @@ namespace EvnoVia
             Show();
         }
 
-        public void Close()
-        {
-            Hide();
-            Messenger.Invoke("OnUiButtonClicked");
-        }
-
-        protected override bool HandleBackButton()
-        {
-            Close();
-            return true;
-        }
-
         protected new void Awake()
         {
             base.Awake();
             _CompleteButton.onClick.AddListener(() => CompleteSelectedQuest(false));
             _AbortButton.onClick.AddListener(() => CompleteSelectedQuest(true));
-            _CloseButton.onClick.AddListener(Close);
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace EvnoVia.Tests
             mission.Select();
             Assert.Equal(("Post", "Check the mail", true), (map._PinNameText.text, map._PinDescriptionText.text, At(mission, 40, -80)));
 
-            map._BackButton.onClick.Invoke();
+            map._CloseButton.onClick.Invoke();
             EngineHost.Run(1);
             Assert.False(map.gameObject.activeSelf);
             Assert.True(XpBar.Instance._Bar.activeSelf);
