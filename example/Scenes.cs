@@ -57,6 +57,7 @@ public static class Scenes
         // The player: tools in the hand, each tool's animator state shows it on entry and hides it on exit.
         var player = Root<Player>("Player");
         player.tag = "Player";
+        player.gameObject.layer = LayerMask.NameToLayer("Player");
         player._candle = Part(player, "Candle");
         player._hammer = Part(player, "Hammer");
         player._map = Part(player, "Map");

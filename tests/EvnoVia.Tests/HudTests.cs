@@ -27,7 +27,6 @@ namespace EvnoVia.Tests
             foreach (var item in items)
                 StoryManager.Instance.Inventory.Add(item);
             var player = CharacterLookup.Instance.Player;
-            player.gameObject.layer = LayerMask.NameToLayer("Player");
             Pass(0.1f);
             return player;
         }

@@ -26,7 +26,6 @@ namespace EvnoVia.Tests
                 StoryManager.DAO.Variables["$name"] = "Sam";
                 StoryManager.DAO.Variables["$age"] = "30";
                 m_Player = CharacterLookup.Instance.Player;
-                m_Player.gameObject.layer = LayerMask.NameToLayer("Player");
                 EngineHost.Run(0.1f);
                 StoryManager.Instance.StopConversation();
             }

@@ -19,7 +19,6 @@ namespace EvnoVia.Tests
             StoryManager.DAO.Variables["$age"] = "30";
             EngineHost.Run(0.2f);
             StoryManager.Instance.Continue();
-            CharacterLookup.Instance.Player.gameObject.layer = LayerMask.NameToLayer("Player");
         }
 
         /// <summary>A mailbox at (5, 0, -10), the target of mission "Post", which a conversation action activates.</summary>
