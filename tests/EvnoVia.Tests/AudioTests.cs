@@ -15,9 +15,7 @@ namespace EvnoVia.Tests
         {
             Scenes.Register();
             Scenes.Island();
-            StoryManager.DAO.IsIntroComplete = true;
-            StoryManager.DAO.Variables["$name"] = "Sam";
-            StoryManager.DAO.Variables["$age"] = "30";
+            Returning();
             m_Listener = Scenes.Root<AudioEventListener>("AudioEventListener");
             m_Waterfall = Scenes.Root<IslandAudioItem>("Waterfall").GetComponent<AudioSource>();
             m_Waterfall.volume = 0.8f;

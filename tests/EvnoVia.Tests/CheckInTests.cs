@@ -15,7 +15,7 @@ namespace EvnoVia.Tests
             Scenes.Register();
             SceneManager.LoadScene("island");
             EngineHost.Step();
-            LaunchTests.Returning();
+            Returning();
             StoryManager.DAO.Variables["$HasPlayedAnyStory"] = "1";
             QuestManager.DAO.ActiveQuests.Add(new PlayerSessionDAO.ActiveQuestDAO(0));
             EngineHost.Run(0.5f);

@@ -18,6 +18,16 @@ namespace EvnoVia.Tests
             UTNotifications.Manager.Reset();
         }
 
+        /// <summary>
+        /// The save of a player who went through the Introduction.
+        /// </summary>
+        protected static void Returning()
+        {
+            StoryManager.DAO.Variables["$name"] = "Sam";
+            StoryManager.DAO.Variables["$age"] = "12";
+            StoryManager.DAO.IsIntroComplete = true;
+        }
+
         public void Dispose()
         {
             EngineHost.Reset();

@@ -21,9 +21,7 @@ namespace EvnoVia.Tests
             found._itemFoundInfoList.Add(new ItemFoundAnimation.ItemFoundInfo { itemType = ItemType.Net, sprite = new Sprite() });
             found.gameObject.SetActive(true);
             Scenes.Activate();
-            StoryManager.DAO.IsIntroComplete = true;
-            StoryManager.DAO.Variables["$name"] = "Sam";
-            StoryManager.DAO.Variables["$age"] = "30";
+            Returning();
             foreach (var item in items)
                 StoryManager.Instance.Inventory.Add(item);
             var player = CharacterLookup.Instance.Player;

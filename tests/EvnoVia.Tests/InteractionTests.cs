@@ -22,9 +22,7 @@ namespace EvnoVia.Tests
                 foreach (string scene in new[] { "cave", "pool", "treehouse" })
                     EngineHost.RegisterScene(scene, () => m_Loaded = scene);
                 Scenes.Island();
-                StoryManager.DAO.IsIntroComplete = true;
-                StoryManager.DAO.Variables["$name"] = "Sam";
-                StoryManager.DAO.Variables["$age"] = "30";
+                Returning();
                 m_Player = CharacterLookup.Instance.Player;
                 EngineHost.Run(0.1f);
                 StoryManager.Instance.StopConversation();

@@ -21,14 +21,6 @@ namespace EvnoVia.Tests
             EngineHost.Run(0.2f);
         }
 
-        /// <summary>The save of a player who went through the Introduction.</summary>
-        internal static void Returning()
-        {
-            StoryManager.DAO.Variables["$name"] = "Sam";
-            StoryManager.DAO.Variables["$age"] = "12";
-            StoryManager.DAO.IsIntroComplete = true;
-        }
-
         static ReceivedNotification Tapped(string code) => new ReceivedNotification { notificationProfile = "guide", userData = code == null ? null : new Dictionary<string, string> { ["code"] = code } };
 
         /// <summary>"Play" then "Play - again"; the first conversation: tapped notification (even a broken one) before a due check-in before the default.</summary>

@@ -18,9 +18,7 @@ namespace EvnoVia.Tests
             PlayerMovementController.movementMode = Mode.Hold;
             Scenes.Register();
             Scenes.Island();
-            StoryManager.DAO.IsIntroComplete = true;
-            StoryManager.DAO.Variables["$name"] = "Sam";
-            StoryManager.DAO.Variables["$age"] = "30";
+            Returning();
             var ground = Scenes.Root<SphereCollider>("Ground");
             ground.tag = "Ground";
             ground.radius = 100;

@@ -51,7 +51,7 @@ namespace EvnoVia.Tests
             Act(ConversationAction.SetNotification, "guide intro");
             Assert.Empty(scheduled);
 
-            LaunchTests.Returning();
+            Returning();
             Remote(true);
             Assert.Empty(scheduled);
             Assert.Empty(EngineHost.Exceptions);

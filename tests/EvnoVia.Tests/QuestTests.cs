@@ -14,9 +14,7 @@ namespace EvnoVia.Tests
         {
             Scenes.Register();
             Scenes.Island();
-            StoryManager.DAO.IsIntroComplete = true;
-            StoryManager.DAO.Variables["$name"] = "Sam";
-            StoryManager.DAO.Variables["$age"] = "30";
+            Returning();
             EngineHost.Run(0.2f);
             StoryManager.Instance.Continue();
         }

@@ -42,7 +42,7 @@ namespace EvnoVia.Tests
         public void DeleteProgress()
         {
             LaunchTests.Launch();
-            LaunchTests.Returning();
+            Returning();
             PlayerPrefs.SetInt("showIntro", 0);
             EngineHost.SetRemoteSettings(new Dictionary<string, object> { ["EnableNotifications"] = true });
             NotificationManager.Instance.SetIntroNotification();
