@@ -64,8 +64,8 @@ namespace UnityEngine
         /// <summary>Queues a KeyDown and a KeyUp GUI event for the next frame's OnGUI.</summary>
         public static void PressKey(KeyCode key)
         {
-            QueueEvent(new Event { type = EventType.KeyDown, keyCode = key });
-            QueueEvent(new Event { type = EventType.KeyUp, keyCode = key });
+            QueueEvent(new Event { rawType = EventType.KeyDown, keyCode = key });
+            QueueEvent(new Event { rawType = EventType.KeyUp, keyCode = key });
         }
 
         public static void QueueEvent(Event e) => Event.s_Queue.Add(e);

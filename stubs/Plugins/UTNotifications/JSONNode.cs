@@ -13,7 +13,7 @@ namespace UTNotifications
         public virtual JSONNode this[string key] { get { return null; } set { } }
         public virtual JSONNode this[int index] { get { return null; } set { } }
         public virtual int Count { get { return 0; } }
-        public virtual string Value { get { return ""; } set { } }
+        public virtual string Value { get { return ""; } }
         public virtual IEnumerable<JSONNode> Childs { get { yield break; } }
 
         public virtual void Add(string key, JSONNode item) { }
@@ -177,32 +177,14 @@ namespace UTNotifications
         public override JSONNode this[int index]
         {
             get { return index < 0 || index >= m_List.Count ? null : m_List[index]; }
-            set
-            {
-                if (index < 0 || index >= m_List.Count)
-                    m_List.Add(value);
-                else
-                    m_List[index] = value;
-            }
         }
 
         public override int Count { get { return m_List.Count; } }
-
-        public override IEnumerable<JSONNode> Childs { get { return m_List; } }
 
         /// <summary>The key is ignored: items are appended.</summary>
         public override void Add(string key, JSONNode item)
         {
             m_List.Add(item);
-        }
-
-        public override JSONNode Remove(int index)
-        {
-            if (index < 0 || index >= m_List.Count)
-                return null;
-            JSONNode item = m_List[index];
-            m_List.RemoveAt(index);
-            return item;
         }
 
         public override JSONNode Remove(JSONNode node)
@@ -241,8 +223,6 @@ namespace UTNotifications
         private bool m_Quoted;
 
         public JSONData(string value) : this(value, true) { }
-        public JSONData(double value) : this(value.ToString("R", CultureInfo.InvariantCulture), false) { }
-        public JSONData(bool value) : this(value ? "true" : "false", false) { }
 
         internal JSONData(string text, bool quoted)
         {
@@ -253,11 +233,6 @@ namespace UTNotifications
         public override string Value
         {
             get { return m_Data; }
-            set
-            {
-                m_Data = value;
-                m_Quoted = true;
-            }
         }
 
         public override string ToString()
@@ -302,12 +277,6 @@ namespace UTNotifications
         public override void Add(string key, JSONNode item)
         {
             Make(new JSONArray()).Add(key, item);
-        }
-
-        public override string Value
-        {
-            get { return ""; }
-            set { m_Parent[m_Key] = new JSONData(value); }
         }
 
         public override string ToString()

@@ -17,7 +17,7 @@ namespace UnityEngine
         internal static readonly List<(Object obj, float time)> s_Destroys = new List<(Object, float)>();
         internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         internal static readonly List<(MonoBehaviour target, string method, float time)> s_Invokes = new List<(MonoBehaviour, string, float)>();
-        internal static Scene s_Scene = new Scene("", 1);
+        internal static Scene s_Scene = new Scene(1);
         static readonly Dictionary<(Type, string), (MethodInfo method, Type parameter)[]> s_Methods = new Dictionary<(Type, string), (MethodInfo, Type)[]>();
 
         #region Life cycle
@@ -369,7 +369,7 @@ namespace UnityEngine
             s_Destroys.Clear();
             s_Coroutines.Clear();
             s_Invokes.Clear();
-            s_Scene = new Scene("", s_Scene.handle + 1);
+            s_Scene = new Scene(s_Scene.handle + 1);
             Time.frameCount = 0;
             Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0;
             Time.timeScale = 1;

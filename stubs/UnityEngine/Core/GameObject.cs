@@ -13,7 +13,6 @@ namespace UnityEngine
         /// <summary>Scene handle of a root: the loaded scene, <see cref="Engine.DontDestroyScene"/>, or 0 for an asset (never active).</summary>
         internal int m_Scene;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;

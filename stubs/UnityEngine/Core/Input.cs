@@ -54,20 +54,10 @@ namespace UnityEngine
     public class Event
     {
         internal static readonly List<Event> s_Queue = new List<Event>();
-        EventType m_Type;
 
         public static Event current { get; internal set; }
-        public EventType rawType { get; private set; }
-        public EventType type
-        {
-            get => m_Type;
-            set
-            {
-                m_Type = value;
-                if (value != EventType.Used) rawType = value;
-            }
-        }
+        public EventType rawType { get; internal set; }
         public KeyCode keyCode { get; set; }
-        public void Use() => m_Type = EventType.Used;
+        public void Use() { }
     }
 }

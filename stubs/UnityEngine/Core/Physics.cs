@@ -32,7 +32,6 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2;
         internal override Vector3 Center => transform.TransformPoint(center);
         internal override float Radius => radius * Scale;
     }
@@ -54,14 +53,11 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider == null ? null : collider.transform;
@@ -161,7 +157,7 @@ namespace UnityEngine
                 }
                 if (t > maxDistance) continue;
                 Vector3 normal = (ray.GetPoint(t) - center).normalized;
-                yield return new RaycastHit { point = center + normal * c.Radius, normal = normal, distance = t, collider = c };
+                yield return new RaycastHit { point = center + normal * c.Radius, distance = t, collider = c };
             }
         }
     }

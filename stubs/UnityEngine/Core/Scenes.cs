@@ -7,8 +7,7 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        internal Scene(string name, int handle) { this.name = name; this.handle = handle; }
-        public string name { get; }
+        internal Scene(int handle) { this.handle = handle; }
         public int handle { get; }
     }
 
@@ -52,7 +51,7 @@ namespace UnityEngine.SceneManagement
                 if (go.m_Scene == old.handle && go.transform.parent == null) Engine.DestroyNow(go);
             Engine.s_Destroys.RemoveAll(d => !d.obj);
             Raise(() => sceneUnloaded?.Invoke(old));
-            Engine.s_Scene = new Scene(name, old.handle + 1);
+            Engine.s_Scene = new Scene(old.handle + 1);
             s_Builders[name]();
             Raise(() => sceneLoaded?.Invoke(Engine.s_Scene, LoadSceneMode.Single));
             op.progress = 1;
