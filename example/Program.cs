@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using EvnoVia;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,10 +10,11 @@ using UTNotifications;
 
 /// <summary>
 /// The game's host: loads the first scene and runs frames at 1/30 s; the console stands for the screen and the finger
-/// whenever the game waits for the player.
+/// whenever the game waits for the player, while frames go on at 1/30 s of real time.
 /// </summary>
 static class Program
 {
+    static readonly BlockingCollection<string> s_Lines = new BlockingCollection<string>();
     static StoryManager s_Story;
     static ConversationLine s_Line;
     static List<ConversationLine> s_Responses;
@@ -21,6 +24,12 @@ static class Program
         // --notification PROFILE CODE: the player tapped that notification to start the game.
         if (args.Length == 3 && args[0] == "--notification")
             Manager.Instance.TappedNotification = new ReceivedNotification { notificationProfile = args[1], userData = new Dictionary<string, string> { ["code"] = args[2] } };
+        new Thread(() =>
+        {
+            for (string line; (line = Console.ReadLine()) != null;)
+                s_Lines.Add(line);
+            s_Lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
         Scenes.Register();
         SceneManager.LoadScene("menu");
         for (int idle = 0; !EngineHost.QuitRequested;)
@@ -30,7 +39,7 @@ static class Program
             Action<string> answer = Waiting(ref idle);
             if (answer == null)
                 continue;
-            string input = Console.ReadLine();
+            string input = Read();
             if (input == null)
             {
                 Application.Quit();
@@ -45,6 +54,20 @@ static class Program
                 Debug.LogException(e);
             }
         }
+    }
+
+    /// <summary>The player's next line, or null at the end of input; game time goes on meanwhile, as it does while a player reads.</summary>
+    static string Read()
+    {
+        string line;
+        while (!s_Lines.TryTake(out line, 1000 / 30))
+        {
+            if (s_Lines.IsCompleted)
+                return null;
+            EngineHost.Step();
+            Listen();
+        }
+        return line;
     }
 
     /// <summary>Prints the conversation of the story manager that lives now.</summary>

@@ -19,14 +19,14 @@ public static class Scenes
         EngineHost.RegisterScene("menu", Menu);
         EngineHost.RegisterScene("intro", Intro);
         EngineHost.RegisterScene("island", Island);
-        // Prefabs (a copy does not keep button listeners).
+        // Prefabs.
         Loading(Prefab<LoadingScreen>("LoadingScreen"));
         Prefab<AudioController>("AudioController")._Clips = s_Sounds.Select(name => AudioClip.Create(name, 4410, 1, 44100, false)).ToArray();
         Prefab<XpReward>("XpReward");
         Pin(Prefab<MapPin>("MapPin"));
         Ui<Text>(Prefab<Button>("QuestItem"), "Label");
         var bottle = Prefab<BottleListItem>("BottleListItem");
-        bottle.gameObject.AddComponent<Button>();
+        bottle.gameObject.AddComponent<Button>().onClick.AddListener(bottle.OnButton_Click);
         bottle._titleText = Ui<Text>(bottle, "Title");
         var link = Prefab<TextLink>("TextLink");
         link._Text = Ui<Text>(link, "Label");
@@ -54,7 +54,7 @@ public static class Scenes
         Root<StoryManager>("StoryManager");
         Root<MissionManager>("MissionManager");
 
-        // The player: tools in the hand, each tool's animator state shows it on entry and hides it on exit.
+        // The player: tools in the hand, each tool's animator state shows it on entry and hides it on exit, on "ToolEnd" but for the hammer.
         var player = Root<Player>("Player");
         player.tag = "Player";
         player.gameObject.layer = LayerMask.NameToLayer("Player");
@@ -69,7 +69,7 @@ public static class Scenes
         foreach (ItemType tool in Enum.GetValues(typeof(ItemType)))
         {
             EngineHost.BindAnimatorState(player.GetComponent<Animator>(), tool.ToString(), new ShowToolState { _Tool = tool });
-            EngineHost.BindAnimatorState(player.GetComponent<Animator>(), tool.ToString(), new HideToolState { _Tool = tool });
+            EngineHost.BindAnimatorState(player.GetComponent<Animator>(), tool.ToString(), new HideToolState { _Tool = tool }, tool == ItemType.Hammer ? null : "ToolEnd");
         }
 
         // The guide lands in front of the player, walks up to it, then home along the track of trigger waypoints.
@@ -89,6 +89,8 @@ public static class Scenes
         characters.m_player = player;
         characters.m_guide = guide;
 
+        // The HUD starts before the game, so it sees the conversation that the game starts.
+        var hud = Root<GameHud>("GameHud");
         var game = Root<Game>("Game");
         game._oracleIntroAnimation = game.gameObject.AddComponent<OracleIntroAnimation>();
         game._oracleIntroAnimation._walkToPlayerWP = Waypoint(game, "WalkToPlayerWP", new Vector3(0, 0, 2), 180, true);
@@ -103,13 +105,14 @@ public static class Scenes
         player._dungeonCrawlerCamera._transform = player.transform;
         player._dungeonCrawlerCamera._transparentMaterial = new Material { name = "Transparent" };
 
-        // The HUD canvas: backpack and home buttons, XP bar and rewards, tool panels, check-in and the pause screens.
-        var hud = Root<GameHud>("GameHud");
+        // The HUD's screen canvas: backpack and home buttons, XP bar and rewards, tool panels, check-in and the pause screens.
         var canvas = hud.gameObject.AddComponent<Canvas>().gameObject.AddComponent<RectTransform>();
         canvas.sizeDelta = new Vector2(Screen.width, Screen.height);
+        canvas.position = canvas.sizeDelta / 2;
         hud._homeButton = Ui<Button>(hud, "HomeButton");
         hud._homeButton.onClick.AddListener(hud.OnHomeButton_Click);
         hud._inventoryButton = Ui<InventoryButton>(hud, "InventoryButton");
+        hud._inventoryButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(440, -860);
         hud._inventoryButton.gameObject.AddComponent<Image>();
         hud._inventoryButton.gameObject.AddComponent<Animator>();
         hud._inventoryButton.gameObject.AddComponent<Button>().onClick.AddListener(hud.OnInventoryButton_Click);
@@ -159,6 +162,7 @@ public static class Scenes
         hud._fireflyPanel._CloseButton = Ui<Button>(hud._fireflyPanel, "CloseButton");
 
         var xpBar = Ui<XpBar>(hud, "XpBar");
+        xpBar.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 860);
         xpBar._Bar = Ui<RectTransform>(xpBar, "Bar").gameObject;
         xpBar._LevelText = Ui<Text>(xpBar._Bar.transform, "LevelText");
         xpBar._FillImage = Ui<Image>(xpBar._Bar.transform, "Fill");
@@ -180,6 +184,7 @@ public static class Scenes
         var panel = checkIn._MainPanel = Panel<AnimatedPanel>(checkIn, "Panel");
         checkIn._Background = Ui<Image>(panel, "Background");
         checkIn._WelcomePanel = Ui<CanvasGroup>(panel, "Welcome");
+        Ui<Button>(checkIn._WelcomePanel, "StartButton").onClick.AddListener(checkIn.NextPhase);
         var emotions = new EmotionsDAO();
         emotions.Parse("emotions");
         var categories = Ui<ToggleGroup>(panel, "Categories");

@@ -1,5 +1,5 @@
 // Stand-in for the audio middleware's controller, written from what src/ calls: the live controller plays
-// the clip of the asked name from its own clip list through its AudioSource.
+// the clip of the asked name from its own clip list through its AudioSource, and outlives scene loads.
 using UnityEngine;
 
 public class AudioController : MonoBehaviour
@@ -12,6 +12,7 @@ public class AudioController : MonoBehaviour
     void Awake()
     {
         s_Instance = this;
+        DontDestroyOnLoad(gameObject);
     }
 
     public static void Play(string name)

@@ -101,6 +101,7 @@ namespace UnityEngine
         /// <summary>Sets remote settings values (over RemoteSettings.json) and raises RemoteSettings.Updated.</summary>
         public static void SetRemoteSettings(IDictionary<string, object> values) => RemoteSettings.Set(values);
 
-        public static void BindAnimatorState(Animator animator, string stateName, StateMachineBehaviour behaviour) => animator.BindState(stateName, behaviour);
+        /// <summary>The behaviour runs in the animator's state of that name; a state entered by trigger is left on the exit trigger, when given.</summary>
+        public static void BindAnimatorState(Animator animator, string stateName, StateMachineBehaviour behaviour, string exitTrigger = null) => animator.BindState(stateName, behaviour, exitTrigger);
     }
 }

@@ -23,7 +23,7 @@ namespace EvnoVia.Tests
             StoryManager.Instance.Continue();
             var checkIn = EmotionalCheckIn.Instance;
             Assert.Equal(EmotionalCheckInPhase.Welcome, checkIn.Phase);
-            checkIn.NextPhase();
+            checkIn._WelcomePanel.GetComponentInChildren<Button>().onClick.Invoke();
             return checkIn;
         }
 

@@ -42,6 +42,7 @@ namespace EvnoVia.Tests
             Assert.False(fly.GetComponentInChildren<InteractionTrigger>());
             HudTests.Pass(1.5f);
             Assert.Equal(FireflyState.Caught, fly.State);
+            Assert.True(player._net.activeSelf);
 
             HudTests.Pass(7);
             Assert.True(Story.IsConversationDisplayed("First Firefly"));
@@ -54,6 +55,7 @@ namespace EvnoVia.Tests
             Assert.True(Camera.main.GetComponent<DungeonCrawlerCamera>().enabled);
             Assert.True(GameHud.Instance._homeButton.gameObject.activeSelf);
             Assert.Equal(PlayerMovementController.MovementMode.Hold, PlayerMovementController.movementMode);
+            Assert.False(player._net.activeSelf);
             Assert.Contains(EngineHost.AnalyticsEvents, e => e.name == "Firefly" && FireflyType.Angry.Equals(e.data["Firefly Type"]));
             Assert.Empty(EngineHost.Exceptions);
         }

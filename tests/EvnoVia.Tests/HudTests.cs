@@ -7,7 +7,7 @@ namespace EvnoVia.Tests
 {
     public class HudTests : GameTest
     {
-        /// <summary>The island after its launch talk (intro done), with a VFX factory and the found-item animation (net only), the player on the Player layer holding these items.</summary>
+        /// <summary>The island after its launch talk (intro done, back from the cave), with a VFX factory and the found-item animation (net only), the player on the Player layer holding these items.</summary>
         internal static Player Play(params ItemType[] items)
         {
             Scenes.Register();
@@ -22,6 +22,7 @@ namespace EvnoVia.Tests
             found.gameObject.SetActive(true);
             Scenes.Activate();
             Returning();
+            ApplicationManager.Instance.PlayerSessionDAO.Player.CurrentLocation = LocationType.Cave;
             foreach (var item in items)
                 StoryManager.Instance.Inventory.Add(item);
             var player = CharacterLookup.Instance.Player;
@@ -85,6 +86,7 @@ namespace EvnoVia.Tests
             Pass(2);
             Assert.Equal(AnimatedPanelState.Shown, panels[tool].AnimationState);
             Assert.False(panels[(tool + 1) % 4].gameObject.activeSelf);
+            Assert.True(new[] { player._map, player._notebook, player._questLog, player._candle }[tool].activeSelf);
 
             panels[tool].Hide();
             Pass(1.5f);
@@ -92,6 +94,7 @@ namespace EvnoVia.Tests
             Assert.Equal(home, camera.transform.position);
             Assert.True(Hud._homeButton.gameObject.activeSelf);
             Assert.Equal(PlayerMovementController.MovementMode.Hold, PlayerMovementController.movementMode);
+            Assert.False(new[] { player._map, player._notebook, player._questLog, player._candle }[tool].activeSelf);
             Assert.Equal(new[] { "Map", "Notebook", "Quest Log", "Candle" }[tool], EngineHost.AnalyticsEvents.Single(e => e.name == "Backpack").data["Interaction Type"]);
             Assert.Empty(EngineHost.Exceptions);
         }
@@ -141,6 +144,7 @@ namespace EvnoVia.Tests
             Assert.Equal(0, iTween.Count(Hud._inventoryButton.gameObject));
             Pass(1);
             Assert.False(image.gameObject.activeSelf);
+            Assert.Equal(Hud._inventoryButton.GetComponent<RectTransform>().anchoredPosition, image.rectTransform.anchoredPosition);
             Assert.Equal(1, iTween.Count(Hud._inventoryButton.gameObject));
             Assert.Empty(EngineHost.Exceptions);
         }

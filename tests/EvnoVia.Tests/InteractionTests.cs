@@ -149,6 +149,7 @@ namespace EvnoVia.Tests
             Assert.Equal("Entering pool...", LoadingScreen.Instance._loadingText.text);
             EngineHost.Run(1);
             Assert.Equal("pool", m_Loaded);
+            Assert.True(GameObject.Find("AudioController(Clone)"));
             Assert.Equal(new[] { "Cave", "Pool" }, EngineHost.AnalyticsEvents.FindAll(e => e.name == "Visit").ConvertAll(e => e.data["Location"]));
         }
     }

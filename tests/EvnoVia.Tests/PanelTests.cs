@@ -38,7 +38,7 @@ namespace EvnoVia.Tests
             cave.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(("Cave", "The cave of stories."), (map._PinNameText.text, map._PinDescriptionText.text));
             var mission = map._Map.GetComponentsInChildren<MapPin>().Single(pin => pin.IsMission);
-            mission.Select();
+            mission.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(("Post", "Check the mail", true), (map._PinNameText.text, map._PinDescriptionText.text, At(mission, 40, -80)));
 
             map._CloseButton.onClick.Invoke();
@@ -83,7 +83,7 @@ namespace EvnoVia.Tests
             Assert.True(notebook._ListPage.gameObject.activeSelf);
             var item = notebook._ListPage.GetComponentInChildren<BottleListItem>();
             Assert.Equal("Love and Loss", item._titleText.text);
-            item.OnButton_Click();
+            item.GetComponent<Button>().onClick.Invoke();
             Assert.True(page.gameObject.activeSelf && notebook._BackButton.gameObject.activeSelf);
             Assert.False(notebook._ListPage.gameObject.activeSelf || notebook._CloseButton.gameObject.activeSelf);
             notebook._BackButton.onClick.Invoke();

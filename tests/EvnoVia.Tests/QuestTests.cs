@@ -100,6 +100,7 @@ namespace EvnoVia.Tests
             Assert.Equal((0, 0, false), (player.Level, player.Xp, resumed));
             EngineHost.Run(1.5f);
             Assert.Equal((1, 50, true), (player.Level, player.Xp, resumed));
+            Assert.Equal(XpBar.Instance.GetComponent<RectTransform>().anchoredPosition, XpRewardFactory.Instance._particleSystem.GetComponent<RectTransform>().anchoredPosition);
             Assert.Equal("Explorer", XpBar.Instance._LevelText.text);
             Assert.Equal(50f / 250, XpBar.Instance._FillImage.fillAmount);
             Assert.Empty(EngineHost.Exceptions);

@@ -22,8 +22,8 @@ namespace UnityEngine
 
     /// <summary>
     /// On the next animator update, a trigger or a true bool enters the bound state of that name;
-    /// a trigger's state is left one second later, a bool's once the bool is false. Triggers are
-    /// consumed by that update.
+    /// a trigger's state is left on the exit trigger the host bound with it, else one second later,
+    /// a bool's once the bool is false. Triggers are consumed by that update.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -40,6 +40,7 @@ namespace UnityEngine
         readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         readonly HashSet<int> m_Triggers = new HashSet<int>();
         readonly Dictionary<int, List<StateMachineBehaviour>> m_Bound = new Dictionary<int, List<StateMachineBehaviour>>();
+        readonly Dictionary<int, int> m_ExitTriggers = new Dictionary<int, int>();
         readonly List<State> m_Active = new List<State>();
 
         public float speed { get; set; } = 1f;
@@ -76,12 +77,14 @@ namespace UnityEngine
 
         public bool IsInTransition(int layerIndex) => false;
 
-        internal void BindState(string stateName, StateMachineBehaviour behaviour)
+        internal void BindState(string stateName, StateMachineBehaviour behaviour, string exitTrigger)
         {
             int id = StringToHash(stateName);
             if (!m_Bound.ContainsKey(id))
                 m_Bound[id] = new List<StateMachineBehaviour>();
             m_Bound[id].Add(behaviour);
+            if (exitTrigger != null)
+                m_ExitTriggers[id] = StringToHash(exitTrigger);
         }
 
         void Enter(int id, bool byTrigger)
@@ -105,6 +108,8 @@ namespace UnityEngine
         {
             var triggers = m_Triggers.ToArray();
             m_Triggers.Clear();
+            foreach (var state in m_Active.Where(s => s.ByTrigger && m_ExitTriggers.TryGetValue(s.Hash, out int exit) && triggers.Contains(exit)).ToArray())
+                Exit(state);
             foreach (int id in triggers)
                 if (m_Bound.ContainsKey(id))
                 {
@@ -126,7 +131,7 @@ namespace UnityEngine
                 state.Elapsed += Time.deltaTime * speed;
                 foreach (var behaviour in state.Behaviours)
                     behaviour.OnStateUpdate(this, state.Info, 0);
-                if (state.ByTrigger && state.Elapsed >= 1f)
+                if (state.ByTrigger && state.Elapsed >= 1f && !m_ExitTriggers.ContainsKey(state.Hash))
                     Exit(state);
             }
             foreach (var script in GetComponents<MonoBehaviour>())

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -222,7 +223,11 @@ namespace UnityEngine
             }
             GameObject root = CloneTree(source, map);
             foreach (KeyValuePair<object, object> pair in map.ToArray())
-                if (pair.Key is Component c) CopyFields(c, pair.Value, map, typeof(Component));
+                if (pair.Key is Component c)
+                {
+                    CopyFields(c, pair.Value, map, typeof(Component));
+                    CopyListeners(c, (Component)pair.Value, map);
+                }
             root.name = source.name + "(Clone)";
             root.m_Scene = s_Scene.handle;
             if (parent != null)
@@ -267,6 +272,17 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                         f.SetValue(target, Map(f.GetValue(source), map));
+        }
+
+        /// <summary>The copy's events keep the listeners that point into the copied hierarchy, pointed at the copies, as a prefab's saved listeners do.</summary>
+        static void CopyListeners(Component source, Component target, Dictionary<object, object> map)
+        {
+            for (Type t = source.GetType(); t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.GetValue(source) is UnityEventBase e)
+                        foreach (Delegate listener in e.m_Listeners)
+                            if (listener.Target != null && map.TryGetValue(listener.Target, out object copy))
+                                ((UnityEventBase)f.GetValue(target)).m_Listeners.Add(Delegate.CreateDelegate(listener.GetType(), copy, listener.Method));
         }
 
         /// <summary>References into the cloned hierarchy point at the clones; lists, arrays and serializable classes are copied.</summary>

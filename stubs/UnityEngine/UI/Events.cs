@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine, written from what src/ calls: events with runtime listeners.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -6,28 +7,30 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public class UnityEvent
+    /// <summary>The listeners, which Instantiate copies into the copied objects' events.</summary>
+    public abstract class UnityEventBase
     {
-        readonly List<UnityAction> m_Listeners = new List<UnityAction>();
+        internal readonly List<Delegate> m_Listeners = new List<Delegate>();
+    }
 
+    public class UnityEvent : UnityEventBase
+    {
         public void AddListener(UnityAction call) => m_Listeners.Add(call);
 
         public void Invoke()
         {
-            foreach (var listener in m_Listeners.ToArray())
+            foreach (UnityAction listener in m_Listeners.ToArray())
                 listener();
         }
     }
 
-    public class UnityEvent<T0>
+    public class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
-
         public void AddListener(UnityAction<T0> call) => m_Listeners.Add(call);
 
         public void Invoke(T0 arg0)
         {
-            foreach (var listener in m_Listeners.ToArray())
+            foreach (UnityAction<T0> listener in m_Listeners.ToArray())
                 listener(arg0);
         }
     }
