@@ -20,15 +20,22 @@ namespace EvnoVia.Tests
 
         void Pick(int preview) => m_Shelf._PreviewScroll.content.GetChild(preview).GetComponent<Button>().onClick.Invoke();
 
-        /// <summary>The cave after the island's managers: Amira and Tom unlocked (a 10 s clip for two chapters), the shelf 5 m ahead of the look camera, its HUD and panel.</summary>
+        /// <summary>The cave after the island's managers and Introduction, which unlocks the stories (a 10 s clip for two chapters); the shelf 5 m ahead of the look camera, its HUD and panel.</summary>
         void EnterCave(params string[] favourites)
         {
             Scenes.Register();
             Scenes.Root<ApplicationManager>("ApplicationManager").enabled = false; // started on the island
             Scenes.Root<StoryManager>("StoryManager");
+            Scenes.Root<CharacterLookup>("CharacterLookup");
             Scenes.Activate();
-            DAO.UnlockedStories.Add("Amira");
-            DAO.UnlockedStories.Add("Tom");
+            var story = StoryManager.Instance;
+            story.StartConversation("Introduction");
+            story.UserInput("Sam");
+            story.UserInput("12");
+            story.Continue();
+            story.PlayerResponse(0);
+            while (story.IsConversationActive)
+                story.Continue();
             DAO.FavouriteStories = favourites.ToHashSet();
 
             void Fill(Component c)

@@ -101,6 +101,34 @@ namespace EvnoVia.Tests
             Assert.Throws<ArgumentException>(() => StoryCondition.Parse("Bogus(1)"));
         }
 
+        /// <summary>Each condition on the game's progress is false, then true once the game's classes reach that state.</summary>
+        [Fact]
+        public void ProgressConditionsFollowTheGame()
+        {
+            Story();
+            var missions = Scenes.Root<MissionManager>("MissionManager");
+            missions._Missions.Add(new MissionManager.Mission { Name = "Post" });
+            Scenes.Activate();
+            var session = ApplicationManager.Instance.PlayerSessionDAO;
+            var quests = StoryManager.Instance.Quests;
+            string[] conditions = { "LocationDiscovered(Cave)", "MissionActive(Post)", "MissionComplete(Post)", "AllMissionsComplete", "ActiveQuests", "AllQuestsComplete", "XpLevel(2)", "HasSosCrystal", "Random(0)", "Random(1)" };
+            bool[] Test() => conditions.Select(c => StoryCondition.Parse(c).Test()).ToArray();
+            Assert.Equal(new[] { false, false, false, false, false, false, false, false, false, true }, Test());
+
+            session.Map.DiscoveredPins.Add("Cave");
+            missions.ActivateMission("Post");
+            for (int i = 0; i < QuestManager.QuestList.Count; i++)
+                QuestManager.DAO.ActiveQuests.Add(new PlayerSessionDAO.ActiveQuestDAO(i));
+            session.Player.Level = 2;
+            session.Pool.SosCrystalPlaced = true;
+            Assert.Equal(new[] { true, true, false, false, true, false, true, true, false, true }, Test());
+
+            missions.CompleteMission("Post");
+            foreach (var quest in QuestManager.DAO.ActiveQuests.ToArray())
+                quests.CompleteQuest(quest, true);
+            Assert.Equal(new[] { true, false, true, true, false, true, true, true, false, true }, Test());
+        }
+
         [Fact]
         public void CsvReadsQuotedFieldsAndBothLineEnds()
         {

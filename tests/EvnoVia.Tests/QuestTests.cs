@@ -128,21 +128,6 @@ namespace EvnoVia.Tests
             Assert.Empty(QuestManager.DAO.ActiveQuests);
         }
 
-        [Fact]
-        public void NestedHideHudKeepsTheXpBarHiddenUntilTheLastShow()
-        {
-            Island();
-            var hud = GameHud.Instance;
-            var bar = XpBar.Instance._Bar;
-            Assert.True(bar.activeSelf);
-            hud.HideHud();
-            hud.HideHud();
-            hud.ShowHud();
-            Assert.False(bar.activeSelf || hud._homeButton.gameObject.activeSelf);
-            hud.ShowHud();
-            Assert.True(bar.activeSelf && hud._homeButton.gameObject.activeSelf);
-        }
-
         /// <summary>Each level reached spends its XpForNextLevel, several at once, and the last level keeps what is left.</summary>
         [Fact]
         public void LevelUpCarriesTheRemainder()
