@@ -13,6 +13,7 @@ namespace EvnoVia {
 
         private int m_currentHaloIndex = 0;
         private int m_nextHaloIndex = 1;
+        private bool m_isValueRising = true;
 
         /// <summary>
         /// The tween loops ping-pong for the firefly's whole life; with fewer than two halos the
@@ -27,12 +28,17 @@ namespace EvnoVia {
                                                    "oncompletetarget", gameObject, "oncomplete", "OnCompleteValueToCb"));
         }
 
+        /// <summary>
+        /// The current halo shrinks while the next grows; the ping-pong value falls on every other
+        /// loop, so it is turned round then.
+        /// </summary>
         private void OnUpdateValueToCb(float value) {
+            float growth = m_isValueRising ? value : 1 - value;
             Component currentHalo = _arrHalo[m_currentHaloIndex].GetComponent("Halo");
             // The Halo component has no public typed API, so its size is set through reflection.
-            currentHalo.GetType().GetProperty("size").SetValue(currentHalo, value * _haloSize, null);
+            currentHalo.GetType().GetProperty("size").SetValue(currentHalo, (1 - growth) * _haloSize, null);
             Component nextHalo = _arrHalo[m_nextHaloIndex].GetComponent("Halo");
-            nextHalo.GetType().GetProperty("size").SetValue(nextHalo, (1 - value) * _haloSize, null);
+            nextHalo.GetType().GetProperty("size").SetValue(nextHalo, growth * _haloSize, null);
         }
 
         /// <summary>
@@ -44,6 +50,7 @@ namespace EvnoVia {
             if (m_nextHaloIndex >= _arrHalo.Length) {
                 m_nextHaloIndex = 0;
             }
+            m_isValueRising = !m_isValueRising;
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace EvnoVia
 {
     /// <summary>
-    /// Word lists are keyed by emotion name; lookups ignore case only before Parse.
+    /// Word lists are keyed by emotion name; lookups ignore case.
     /// </summary>
     public class EmotionsDAO
     {
@@ -19,9 +19,7 @@ namespace EvnoVia
         public void Parse(string emotionsFilePath)
         {
             var jsonTextFile = UnityEngine.Resources.Load<UnityEngine.TextAsset>(emotionsFilePath);
-            // Deserialization replaces the dictionary with a default case-sensitive one, dropping
-            // the comparer set in the constructor.
-            EmotionWords = JsonConvert.DeserializeObject<Dictionary<string, string[]>>(jsonTextFile.text);
+            EmotionWords = new Dictionary<string, string[]>(JsonConvert.DeserializeObject<Dictionary<string, string[]>>(jsonTextFile.text), StringComparer.InvariantCultureIgnoreCase);
         }
     }
 }

@@ -46,17 +46,18 @@ namespace EvnoVia
 			if ( _thirdPersonCharacter.ActiveGroundColliders.Count > 0 )
 			{
 				FootstepSurface footstepSurface = _thirdPersonCharacter.ActiveGroundColliders[0].gameObject.GetComponent<FootstepSurface>();
-				// Ground without a FootstepSurface plays nothing, and an unhandled surface type
-				// replays the previous clip.
+				// Ground without a FootstepSurface, or with none of the surface types, plays nothing.
 				if ( footstepSurface != null )
 				{
 					switch ( footstepSurface.FootstepSurfaceType )
 					{
 						case FootstepSurface.footstep_surface_type.FOOTSTEP_SURFACE_TERRAIN:
 						{
-							// Throws KeyNotFoundException if the main texture under the character
-							// has no mapped clip.
-							GetComponent<AudioSource>().clip = m_texIndexToAudioClip[TerrainSurfaceUtils.GetMainTexture( transform.position )];
+							// A main texture under the character with no mapped clip plays nothing.
+							AudioClip terrainClip;
+							if( !m_texIndexToAudioClip.TryGetValue( TerrainSurfaceUtils.GetMainTexture( transform.position ), out terrainClip ) )
+								return;
+							GetComponent<AudioSource>().clip = terrainClip;
 							break;
 						}
 						case FootstepSurface.footstep_surface_type.FOOTSTEP_SURFACE_WOOD:
@@ -69,6 +70,8 @@ namespace EvnoVia
 							GetComponent<AudioSource>().clip = _footstepStoneAudioClip;
 							break;
 						}
+						default:
+							return;
 					}
 					// Random.Range with floats is inclusive; the default zero range plays every
 					// step at pitch 0.

@@ -202,12 +202,12 @@ namespace EvnoVia
             // Separate out the description and the content
             string[] parts = new string[2];
             // The search starts a quarter into the text so that an early blank line does not end
-            // the description; if none is found, splitIndex is -1 and Substring throws.
+            // the description; if none is found, the whole text is the description.
             int splitIndex = text.IndexOf("\n\n",
                                           Mathf.CeilToInt(text.Length * 0.25f),
                                           System.StringComparison.Ordinal);
-            parts[0] = text.Substring(0, splitIndex);
-            parts[1] = text.Substring(splitIndex + 2);
+            parts[0] = splitIndex < 0 ? text : text.Substring(0, splitIndex);
+            parts[1] = splitIndex < 0 ? "" : text.Substring(splitIndex + 2);
 
             for (int i = 0; i < parts.Length; i++)
             {
@@ -218,8 +218,7 @@ namespace EvnoVia
                 int indexOfLink = parts[i].IndexOf("[link",
                                                    substringStart,
                                                    System.StringComparison.Ordinal);
-                // A link at index 0 is not detected because the test is greater than zero.
-                while (indexOfLink > 0)
+                while (indexOfLink >= 0)
                 {
                     // Display text up to the hyperlink
                     Text contentText = Object.Instantiate(contentTextPrefab);

@@ -55,7 +55,7 @@ namespace EvnoVia
 			Animate();
 
 			// Counts only the buttons for items in the backpack, since only those report an
-			// animation end. If none are held, no report arrives and the state stays OPENING.
+			// animation end. If none are held, no report arrives, so the backpack is open at once.
 			m_itemButtonInAnimationCount = 0;
 			for (int i = 0; i < _inventoryItemButtons.Length; ++i)
 			{
@@ -65,6 +65,8 @@ namespace EvnoVia
 					m_itemButtonInAnimationCount++;
 				}
 			}
+			if (m_itemButtonInAnimationCount == 0)
+				m_state = state_type.STATE_OPEN;
 
 			GetComponent<Animator>().SetTrigger("Show");
 
@@ -78,6 +80,9 @@ namespace EvnoVia
 
 			for (int i = 0; i < _inventoryItemButtons.Length; ++i)
 				_inventoryItemButtons[i].Hide();
+			// An empty backpack gets no reports either, so it is closed at once.
+			if (m_itemButtonInAnimationCount == 0)
+				m_state = state_type.STATE_CLOSED;
 
 			GetComponent<Animator>().SetTrigger("Hide");
 

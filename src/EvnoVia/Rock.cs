@@ -18,7 +18,7 @@ namespace EvnoVia
 		[SerializeField] public Transform _CameraPosition = null;
 
 		/// <summary>
-		/// Static counts are shared by all rocks and are not reset between scene loads.
+		/// Static counts are shared by all rocks; each rock leaves them when it is destroyed.
 		/// </summary>
 		static int _RemainingRockCount = 0;
 		static int _TotalRockCount = 0;
@@ -47,6 +47,7 @@ namespace EvnoVia
 
 		void OnDestroy()
 		{
+			_TotalRockCount--;
 			// Cracked rocks deactivate themselves and already decremented the count, so only
 			// active ones decrement here.
 			if( gameObject.activeSelf )

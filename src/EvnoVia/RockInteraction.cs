@@ -12,7 +12,7 @@ namespace EvnoVia
 			bool hasHammer = _Rock.RockIndex == 0 || Singleton<StoryManager>.Instance.Inventory.Contains(ItemType.Hammer);
 			// Every collected crystal must be placed in the pool before another rock can be
 			// cracked, and every placed crystal must be played.
-			bool hasEquippedCrystals = Singleton<ApplicationManager>.Instance.PlayerSessionDAO.Pool.PlacedCrystals.Count >= Singleton<ApplicationManager>.Instance.PlayerSessionDAO.Pool.CollectedRocks.Count;
+			bool hasEquippedCrystals = Singleton<ApplicationManager>.Instance.PlayerSessionDAO.Pool.PlacedCrystals.IsSupersetOf(Singleton<ApplicationManager>.Instance.PlayerSessionDAO.Pool.CollectedRocks);
 			bool hasPlayedCrystals = Singleton<ApplicationManager>.Instance.PlayerSessionDAO.Pool.PlayedClips.Count >= Singleton<ApplicationManager>.Instance.PlayerSessionDAO.Pool.PlacedCrystals.Count;
 
 			if(hasHammer && hasEquippedCrystals && hasPlayedCrystals)

@@ -15,17 +15,14 @@ namespace EvnoVia
 
         public StoryDAO()
         {
-            // The lookup ignores case only until Parse, which replaces it with a dictionary that
-            // compares keys as is.
+            // The lookup ignores case, before Parse and after it.
             this.Stories = new Dictionary<string, StoryDetails>(StringComparer.InvariantCultureIgnoreCase);
         }
 
         public void Parse(string storiesFilePath)
         {
             TextAsset jsonFile = Resources.Load<TextAsset>(storiesFilePath);
-            // The deserialized dictionary uses the default comparer, so story names must then
-            // match their case exactly.
-            Stories = JsonConvert.DeserializeObject<Dictionary<string, StoryDetails>>(jsonFile.text);
+            Stories = new Dictionary<string, StoryDetails>(JsonConvert.DeserializeObject<Dictionary<string, StoryDetails>>(jsonFile.text), StringComparer.InvariantCultureIgnoreCase);
         }
 
         public class StoryDetails

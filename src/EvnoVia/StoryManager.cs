@@ -411,10 +411,11 @@ namespace EvnoVia
 
 				if (!string.IsNullOrEmpty(_StartConversationAfterEndCallbacks))
 				{
-					StartConversation(_StartConversationAfterEndCallbacks);
-					// Clearing after StartConversation means a conversation queued during that
-					// nested end is lost.
+					string queuedConversation = _StartConversationAfterEndCallbacks;
+					// Cleared before starting, so a conversation that ends at once does not see
+					// its own name still queued.
 					_StartConversationAfterEndCallbacks = null;
+					StartConversation(queuedConversation);
 				}
 			}
 		}
@@ -574,8 +575,8 @@ namespace EvnoVia
 		/// </summary>
 		private static string ReplaceVariables(string text)
 		{
-			// Search starts again at the same index after a replacement, so a value that itself
-			// holds "$" is expanded too.
+			// Search goes on past each inserted value, so a value that itself holds "$" is not
+			// expanded.
 			for (int found = FindNextVariable(text); found != -1; found = FindNextVariable(text, found))
 			{
 				// Find terminating whitespace and delimit variable name.
@@ -604,6 +605,7 @@ namespace EvnoVia
 
 					// Replace variable with its value and continue searching for more variables.
 					text = left + value + right;
+					found += value.Length - 1;
 				}
 			}
 

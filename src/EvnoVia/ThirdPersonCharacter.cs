@@ -82,13 +82,13 @@ namespace EvnoVia
 		{
 			 if( m_ForwardAmount == 0 )
 			 {
-                if( m_Animator.GetFloat( "ForwardVelocity" ) > 0 )
+                if( m_Animator.GetFloat( "ForwardVelocity" ) != 0 )
                 {
-                    // Damped toward 0 over 0.1 s, then snapped once below 0.05 so the blend does
-                    // not creep forever.
+                    // Damped toward 0 over 0.1 s, then snapped once within 0.05 of it so the blend
+                    // does not creep forever.
                     m_Animator.SetFloat( "ForwardVelocity", 0f, 0.1f, Time.deltaTime );
 
-					if( m_Animator.GetFloat( "ForwardVelocity" ) <= 0.05f )
+					if( Mathf.Abs( m_Animator.GetFloat( "ForwardVelocity" ) ) <= 0.05f )
 					{
 						m_Animator.SetFloat( "ForwardVelocity", 0f );
 					}

@@ -145,7 +145,7 @@ namespace EvnoVia.Tests
             Assert.False(m_Shelf._WarningInfo.activeSelf);
         }
 
-        /// <summary>Playing ducks the cave audio and tracks the bar; seeking, pausing, completion once, restart from a full bar, a chapter taking the source.</summary>
+        /// <summary>Playing ducks the cave audio and tracks the bar; seeking, pausing, completion once, restart from a full bar, a chapter taking the source; the volume comes back each time.</summary>
         [Fact]
         public void ChapterPlayerTracksProgressAndMarksThePlayedChapter()
         {
@@ -172,11 +172,15 @@ namespace EvnoVia.Tests
             Assert.Contains(new PlayerSessionDAO.PlayedStoryAudioFileDAO("Tom", StoryChapter.ThePerson), DAO.PlayedStoryChapters);
             Assert.Single(EngineHost.AnalyticsEvents, e => e.name == "Cave Chapter Completed");
             Assert.True(person._PlayButton.activeSelf);
+            Assert.Equal(0.8f, m_Ambience.volume, 3);
             person.TogglePlayback();
             Assert.Equal(0, source.time);
             challenge.TogglePlayback();
             EngineHost.Step();
             Assert.True(person._PlayButton.activeSelf && challenge._PauseButton.activeSelf);
+            Assert.Equal(0.08f, m_Ambience.volume, 3);
+            challenge.TogglePlayback();
+            Assert.Equal(0.8f, m_Ambience.volume, 3);
             Assert.Empty(EngineHost.Exceptions);
         }
 

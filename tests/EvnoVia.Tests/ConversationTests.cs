@@ -77,6 +77,27 @@ namespace EvnoVia.Tests
             Assert.False(activeInHandlers);
             Assert.True(story.IsConversationActive);
             Assert.Equal("Exit Cave", story.LastConversationStarted);
+
+            // One queued that ends at once plays once.
+            story.Story.Conversations["Quiet"] = new() { new ConversationLine("Guide", StoryCondition.Parse(""), new List<ConversationActionDetails>(), "") };
+            int ends = 0;
+            Action queue = null;
+            queue = () => { story.OnConversationEnd -= queue; story.StartConversation("Quiet"); };
+            story.OnConversationEnd += queue;
+            story.OnConversationEnd += () => Assert.True(++ends <= 2);
+            story.Continue();
+            Assert.Equal(2, ends);
+            Assert.False(story.IsConversationActive);
+        }
+
+        /// <summary>Each variable is put in once: one right after an empty value is still replaced, a value holding its own name stays as typed.</summary>
+        [Fact]
+        public void VariablesAreReplacedOnce()
+        {
+            var story = Story();
+            StoryManager.DAO.Variables["$lovedone"] = "";
+            StoryManager.DAO.Variables["$name"] = "Jo$name";
+            Assert.Equal("Hello Jo$name.", story.FormatMasterText("Hello $lovedone$name."));
         }
 
         [Fact]

@@ -130,7 +130,7 @@ namespace EvnoVia.Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        /// <summary>Shock blinks its halo, overwhelmed steps through its halos and particle colours, confused cross-fades halo pairs.</summary>
+        /// <summary>Shock blinks its halo, overwhelmed steps through its halos and particle colours, confused cross-fades halo pairs and lets the faded one go.</summary>
         [Fact]
         public void SpecialFirefliesShowTheirFeelings()
         {
@@ -150,6 +150,7 @@ namespace EvnoVia.Tests
             Assert.Equal(new[] { false, true, false }, Shown());
             Assert.Equal(new Color(1, 0, 0), overwhelmed.GetComponent<ParticleSystem>().main.startColor);
             Assert.Equal(3.52f, Halo(confused, 1).size + Halo(confused, 2).size, 2);
+            Assert.Equal(0, Halo(confused, 0).size, 2);
             Assert.Empty(EngineHost.Exceptions);
         }
     }

@@ -99,7 +99,7 @@ namespace EvnoVia.Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        /// <summary>Only held items fly out; clicks mid-animation are ignored; hides nest and the first one closes the backpack.</summary>
+        /// <summary>Only held items fly out; clicks mid-animation are ignored; hides nest and the first one closes the backpack; an empty backpack opens and closes.</summary>
         [Fact]
         public void BackpackIgnoresClicksMidwayAndHidesNest()
         {
@@ -123,6 +123,14 @@ namespace EvnoVia.Tests
             Hud.ShowHud();
             Assert.True(Hud._homeButton.gameObject.activeSelf);
             Assert.True(backpack.GetComponent<Image>().enabled);
+
+            StoryManager.Instance.Inventory.Remove(ItemType.Notebook);
+            backpack.GetComponent<Button>().onClick.Invoke();
+            Pass(1);
+            Assert.Equal(InventoryButton.state_type.STATE_OPEN, backpack.State);
+            backpack.GetComponent<Button>().onClick.Invoke();
+            Pass(1);
+            Assert.Equal(InventoryButton.state_type.STATE_CLOSED, backpack.State);
             Assert.Empty(EngineHost.Exceptions);
         }
 

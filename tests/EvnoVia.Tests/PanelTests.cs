@@ -92,6 +92,22 @@ namespace EvnoVia.Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
+        /// <summary>A page with one paragraph is all description; a content part that opens on a link gets the link.</summary>
+        [Fact]
+        public void NotebookPageWithOneParagraphOrOpeningOnALink()
+        {
+            QuestTests.Island();
+            var page = GameHud.Instance.Notebook._ContentPage;
+            var message = ApplicationManager.Instance.MessageBottleDAO.Messages[MessageBottleType.Nature];
+            string[] Texts(int last) => page._scrollRectContentTranform.GetComponentsInChildren<Text>(true).Select(t => t.text).TakeLast(last).ToArray();
+            message.description = "One paragraph only.";
+            page.Init(MessageBottleType.Nature, false);
+            Assert.Equal(new[] { "One paragraph only.", "" }, Texts(2));
+            message.description = "A short note about the sea.\n\n[link url=\"https://www.example.org/help\"]Help[/link] is near.";
+            page.Init(MessageBottleType.Nature, false);
+            Assert.Equal(new[] { "A short note about the sea.", "", "Help", " is near." }, Texts(4));
+        }
+
         /// <summary>The quest log button first asks about a change of circumstance; the log then lists path A's quests, and completing one gives XP, aborting one none.</summary>
         [Fact]
         public void QuestLogAfterChangeOfCircumstanceCompletesAndAborts()

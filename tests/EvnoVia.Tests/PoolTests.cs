@@ -63,7 +63,7 @@ namespace EvnoVia.Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        /// <summary>Placed crystals return quietly; a new rock outranks the SOS crystal, which needs a play per other crystal.</summary>
+        /// <summary>Placed crystals return quietly; a new rock outranks the SOS crystal, which needs a play per other crystal; a rock after the SOS crystal is placed too.</summary>
         [Fact]
         public void LaterVisitsPlaceNewCrystalsThenTheSosCrystal()
         {
@@ -86,6 +86,9 @@ namespace EvnoVia.Tests
             Assert.Equal(new[] { true, true, false, true }, Shown);
             Assert.True(DAO.SosCrystalPlaced && Game.Instance.SosCrystalPlaced);
             Assert.Null(Visit());
+            Assert.Equal("Enter Pool (New Crystal)", Visit(2));
+            EndTalk();
+            Assert.Equal(new[] { true, true, true, true }, Shown);
             Assert.Empty(EngineHost.Exceptions);
         }
     }

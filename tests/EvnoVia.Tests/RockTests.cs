@@ -55,14 +55,15 @@ namespace EvnoVia.Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        /// <summary>Rock 0 needs no hammer, others do; a crystal still carried or placed and unheard blocks cracking; the last rock has its own talk.</summary>
+        /// <summary>Rock 0 needs no hammer, others do; a crystal still carried (the SOS crystal in the pool is not it) or placed and unheard blocks cracking; the last rock has its own talk.</summary>
         [Theory]
         [InlineData(1, false, 0, 0, 0, "Missing Gadget: Hammer", true)]
         [InlineData(0, false, 0, 0, 0, "First Rock", false)]
         [InlineData(1, true, 1, 0, 0, "Carrying Crystal", true)]
         [InlineData(1, true, 1, 1, 0, "Unlistened Crystal", true)]
         [InlineData(1, true, 1, 1, 1, "Last Rock", false)]
-        public void CrackingRules(int index, bool hammer, int collected, int placed, int played, string talk, bool blocked)
+        [InlineData(1, true, 1, 1, 1, "Carrying Crystal", true, 3)]
+        public void CrackingRules(int index, bool hammer, int collected, int placed, int played, string talk, bool blocked, int firstPlaced = 7)
         {
             HudTests.Play(hammer ? new[] { ItemType.Hammer } : new ItemType[0]);
             if (collected > 0)
@@ -70,7 +71,7 @@ namespace EvnoVia.Tests
             for (int i = 0; i < collected; i++)
                 Pool.CollectedRocks.Add(7 + i);
             for (int i = 0; i < placed; i++)
-                Pool.PlacedCrystals.Add(7 + i);
+                Pool.PlacedCrystals.Add(firstPlaced + i);
             for (int i = 0; i < played; i++)
                 Pool.PlayedClips.Add("clip" + i);
             var rock = Rock(index);

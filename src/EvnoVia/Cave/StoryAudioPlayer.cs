@@ -79,6 +79,14 @@ namespace EvnoVia.Cave
             // Sets a story variable that other conversations can check.
             StoryManager.DAO.Variables["$HasPlayedAnyStory"] = "1";
 
+            // A chapter still playing on the shared source gives its ducked volumes back first, so
+            // ducking does not compound.
+            foreach (var Player in _AudioSource.GetComponentsInChildren<StoryAudioPlayer>())
+            {
+                if (Player._PauseButton.activeSelf)
+                    Player.Pause();
+            }
+
             _PlayButton.SetActive(false);
             _PauseButton.SetActive(true);
 
@@ -161,6 +169,9 @@ namespace EvnoVia.Cave
             }
             else
             {
+                // The pause button still shows when the clip ended here, so the volumes go back.
+                if (_PauseButton.activeSelf)
+                    RestoreDuckedAudio();
                 _PlayButton.SetActive(true);
                 _PauseButton.SetActive(false);
             }

@@ -76,7 +76,7 @@ namespace EvnoVia.Pool
                 // later visit.
                 PlaceNewCrystals();
             }
-            else if (DAO.CollectedRocks.Count > DAO.PlacedCrystals.Count)
+            else if (!DAO.PlacedCrystals.IsSupersetOf(DAO.CollectedRocks))
             {
                 StoryManager.Instance.StartConversation("Enter Pool (New Crystal)");
 
